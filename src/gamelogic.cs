@@ -172,6 +172,7 @@ public class gamelogic : MonoBehaviour {
         carBrakesLevel = 1;
         carFuelLevel = 1;
         carTyreLevel = 1;
+        trackMax = 10;
         fuelDepleted.renderer.enabled = false;
         tyreDepleted.renderer.enabled = false;
 
@@ -721,6 +722,7 @@ public class gamelogic : MonoBehaviour {
             if(collectableLast == getActual){
                 getActual = Random.Range(0, aiCount);
             }
+            collectableLast = getActual;
             if(isFuel){
                 collectableFuel = Instantiate (collectableFuelOriginal, ai[getActual].transform.position, Quaternion.identity) as GameObject;
             }else{
