@@ -25,8 +25,10 @@ public class GameTests
 		EncryptedPlayerPrefs.SetInt("trackMaxUnlocked", unlocked);
 		Application.LoadLevel("ingame");
 		Application.Step();
-		return GameObject.Find("gamelogic").GetComponent<gamelogic>();
+		return Logic();
 	}
+
+	static gamelogic Logic() { return GameObject.Find("gamelogic").GetComponent<gamelogic>(); }
 
 	static void Steps(int frames)
 	{
@@ -158,7 +160,7 @@ public class GameTests
 		var credits = (VirtualCurrency)StoreInfo.GetItemByItemId("credits");
 		int balance = credits.GetBalance();
 		Restart();
-		gl = GameObject.Find("gamelogic").GetComponent<gamelogic>();
+		gl = Logic();
 		Countdown();
 		gl.ticksStart -= 50 * System.TimeSpan.TicksPerSecond;
 		Finish(gl);
@@ -166,6 +168,21 @@ public class GameTests
 		Assert.Equal(balance + 1, credits.GetBalance());
 		Assert.Equal(best, EncryptedPlayerPrefs.GetInt("bestTime1"));
 		Assert.Contains("Your best Time: 00:10:0", Panel());
+	}
+
+	[Fact]
+	public void Under_the_limit_on_an_older_track_a_race_gives_a_new_car_or_triple_credits()
+	{
+		var seen = new HashSet<string>();
+		Scene(1, 2);
+		for (int race = 0; race < 10 && seen.Count < 2; race++, Restart())
+		{
+			Countdown();
+			Finish(Logic());
+			seen.Add(Panel().Split('\n').Last());
+		}
+		Assert.Equal(new[] { "New car unlocked!", "Won 3 credits!" }, seen.OrderBy(s => s));
+		Assert.InRange(EncryptedPlayerPrefs.GetInt("carColorUnlocked"), 1, 9);
 	}
 
 	[Fact]
@@ -179,7 +196,7 @@ public class GameTests
 		EncryptedPlayerPrefs.SetInt("carBrakesLevel", 4);
 		Restart();
 		Assert.Equal("ingame", Application.loadedLevelName);
-		gl = GameObject.Find("gamelogic").GetComponent<gamelogic>();
+		gl = Logic();
 		Assert.Equal(115, gl.fuelMax);
 		Assert.Equal(110, gl.tyreMax);
 		Assert.Equal(1.21f, gl.car.rigidbody2D.drag, 4);
