@@ -551,7 +551,8 @@ namespace UnityEngine
 		{
 			if (pending != null)
 				Load();
-			for (var fresh = Live().Where(b => !b.started).ToList(); fresh.Count > 0; fresh = Live().Where(b => !b.started).ToList())
+			List<MonoBehaviour> fresh;
+			while ((fresh = Live().Where(b => !b.started).ToList()).Count > 0)
 				foreach (var b in fresh)
 				{
 					b.started = true;
