@@ -445,9 +445,8 @@ public class gamelogic : MonoBehaviour {
         fuel = fuelMax;
         carSpeed = 1f + 0.1f * carSpeedLevel;
         turnSpeed = 0.4f + 0.1f * carTurnLevel;
-        // This drag value is set once at startup. Update later recomputes brakes, but the drag is
-        // not updated from it here.
-        brakes = 1f + 0.05f * carBrakesLevel + 0.01f * carSpeedLevel;
+        // The starting drag; Update recomputes brakes each frame with the same formula and applies it.
+        brakes = 1f + 0.05f * carBrakesLevel + 0.05f * carSpeedLevel;
 
         //jármű drag beállítása
         car.rigidbody2D.drag = brakes;
@@ -652,8 +651,7 @@ public class gamelogic : MonoBehaviour {
 
                 }
 
-                // Reports the run count as a score under the same id as the runs achievement.
-                Social.ReportScore(runs, "ACHIEVEMENT_ID_3", (bool sucess) => {
+                Social.ReportScore(runs, "LEADERBOARD_ID_RUNS", (bool sucess) => {
                 });
 
                 Social.ReportScore(topSpeed, "LEADERBOARD_ID_TOP_SPEED", (bool success) => {
@@ -812,6 +810,7 @@ public class gamelogic : MonoBehaviour {
             turnSpeed = 0.4f + 0.1f * carTurnLevel;
             brakes = 1f + 0.05f * carBrakesLevel + 0.05f * carSpeedLevel; 
         }
+        car.rigidbody2D.drag = brakes;
 
         // Tyre wear per step grows with turn speed. At turn level 1, turnSpeed is 0.5, so the step
         // is 0.05 + 0.125 = 0.175.

@@ -199,7 +199,7 @@ public class GameTests
 		gl = Logic();
 		Assert.Equal(115, gl.fuelMax);
 		Assert.Equal(110, gl.tyreMax);
-		Assert.Equal(1.21f, gl.car.rigidbody2D.drag, 4);
+		Assert.Equal(1.25f, gl.car.rigidbody2D.drag, 4);
 	}
 
 	[Fact]
@@ -285,8 +285,8 @@ public class GameTests
 		Social.localUser.Authenticate(success => { });
 		Countdown();
 		Finish(gl);
-		Assert.Equal(new[] { "ACHIEVEMENT_ID_3", "LEADERBOARD_ID_TOP_SPEED", "LEADERBOARD_ID_DISTANCE", "LEADERBOARD_ID_CREDITS", "LEADERBOARD_ID_TRACK_1" }, Social.reports.Select(r => r.Split(' ')[0]));
-		Assert.Contains("ACHIEVEMENT_ID_3 1", Social.reports);
+		Assert.Equal(new[] { "LEADERBOARD_ID_RUNS", "LEADERBOARD_ID_TOP_SPEED", "LEADERBOARD_ID_DISTANCE", "LEADERBOARD_ID_CREDITS", "LEADERBOARD_ID_TRACK_1" }, Social.reports.Select(r => r.Split(' ')[0]));
+		Assert.Contains("LEADERBOARD_ID_RUNS 1", Social.reports);
 		GUI.click = "Leaderboard";
 		Steps(1);
 		Assert.Equal("leaderboard shown", Social.reports.Last());
