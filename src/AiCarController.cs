@@ -49,7 +49,7 @@ public class AiCarController : MonoBehaviour {
 		trackStep();
 		
 		//apply a randomised car colour using the textures in gamelogic's 'carTexture' array
-		render.renderer.material.SetTexture("_MainTex", (Texture)gl.carTexture[Random.Range(0,gl.carTexture.Length)]);
+		render.renderer.material.SetTexture("_MainTex", gl.carTexture[Random.Range(0,gl.carTexture.Length)]);
 		
 		
 	}
@@ -59,7 +59,7 @@ public class AiCarController : MonoBehaviour {
 	{
 		if (gl.ingame)
 		{
-			looker.transform.LookAt(gl.track[trackNext].gameObject.transform);
+			looker.transform.LookAt(gl.track[trackNext].transform);
 			
 			// The looker's pitch becomes the car's z heading; its yaw picks which half-circle
 			// mapping applies.
@@ -72,7 +72,7 @@ public class AiCarController : MonoBehaviour {
 				transform.eulerAngles = new Vector3(0,0,Mathf.LerpAngle(transform.eulerAngles.z,(looker.transform.eulerAngles.x +90),Time.deltaTime*aiturnspeed));
 			}
 			
-			rigidbody2D.AddForce(transform.up*1*aicarspeed);
+			rigidbody2D.AddForce(transform.up*aicarspeed);
 		}
 	}
 	
