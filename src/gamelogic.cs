@@ -651,7 +651,7 @@ public class gamelogic : MonoBehaviour {
 
                 }
 
-                Social.ReportScore(runs, "LEADERBOARD_ID_RUNS", (bool sucess) => {
+                Social.ReportScore(runs, "LEADERBOARD_ID_RUNS", (bool success) => {
                 });
 
                 Social.ReportScore(topSpeed, "LEADERBOARD_ID_TOP_SPEED", (bool success) => {
@@ -814,7 +814,7 @@ public class gamelogic : MonoBehaviour {
 
         // Tyre wear per step grows with turn speed. At turn level 1, turnSpeed is 0.5, so the step
         // is 0.05 + 0.125 = 0.175.
-        tyreDecreaseStep = tyreDecreaseStepDef + 1*turnSpeed/4;
+        tyreDecreaseStep = tyreDecreaseStepDef + turnSpeed/4;
 
     }
 
@@ -929,22 +929,22 @@ public class gamelogic : MonoBehaviour {
             warningStyle.alignment = TextAnchor.UpperCenter;
             if (unlock > 0) {
                 if (trackID == 0) {
-                    GUI.Label(new Rect(((sW / 6)), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Practice Finished!\n\nTime:" + formattedTime.ToString() + "\n\nRace track unlocked!", warningStyle);
+                    GUI.Label(new Rect(((sW / 6)), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Practice Finished!\n\nTime:" + formattedTime + "\n\nRace track unlocked!", warningStyle);
                 } else {
                     if (unlock == 1) {
-                        GUI.Label(new Rect((sW / 6), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Race Finished!" + "\nRace Time:" + formattedTime.ToString() + "\nLevel Time: " + formattedTimeLimit + "\nYour best Time: " + formattedTimeBest + "\nNew car unlocked!", warningStyle);
+                        GUI.Label(new Rect((sW / 6), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Race Finished!" + "\nRace Time:" + formattedTime + "\nLevel Time: " + formattedTimeLimit + "\nYour best Time: " + formattedTimeBest + "\nNew car unlocked!", warningStyle);
                     }
                     else {
-                        GUI.Label(new Rect((sW / 6), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Race Finished!" + "\nRace Time:" + formattedTime.ToString() + "\nLevel Time: " + formattedTimeLimit + "\nYour best Time: " + formattedTimeBest + "\nNew track unlocked!", warningStyle);
+                        GUI.Label(new Rect((sW / 6), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Race Finished!" + "\nRace Time:" + formattedTime + "\nLevel Time: " + formattedTimeLimit + "\nYour best Time: " + formattedTimeBest + "\nNew track unlocked!", warningStyle);
                     }
                 }
             }
             else {
                 if (trackID == 0) {
-                    GUI.Label(new Rect(((sW / 6)), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Practice Finished!\n\nTime:" + formattedTime.ToString(), warningStyle);
+                    GUI.Label(new Rect(((sW / 6)), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Practice Finished!\n\nTime:" + formattedTime, warningStyle);
                 }
                 else {
-                    GUI.Label(new Rect((sW / 6), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Race Finished!" + "\nRace Time:" + formattedTime.ToString() + "\nLevel Time: " + formattedTimeLimit + "\nYour best Time: " + formattedTimeBest + "\nWon " + creditValue.ToString() + " credits!", warningStyle);
+                    GUI.Label(new Rect((sW / 6), (sH / 32 * 9), (sW / 6 * 4), (sH / 2)), "Race Finished!" + "\nRace Time:" + formattedTime + "\nLevel Time: " + formattedTimeLimit + "\nYour best Time: " + formattedTimeBest + "\nWon " + creditValue.ToString() + " credits!", warningStyle);
                 }
             }
 
